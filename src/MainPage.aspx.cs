@@ -447,6 +447,8 @@ public partial class _Default : System.Web.UI.Page
     sdsQRY2.SelectParameters.Clear();
     sdsQRY2.SelectParameters.Add("COMNO", STORE_NO);
     sdsQRY2.DataBind();
+    this.rdQRY1(STORE_NO);
+    this.rdQRY3(STORE_NO);
   }
   public void rdQRY3(string STORE_NO)
   {

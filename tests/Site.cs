@@ -104,4 +104,12 @@ public class Browser
     Assert.True(start >= 0, from + " not in page");
     return Html.Substring(start, Html.IndexOf(to, start) - start);
   }
+
+  // 表格 (依 id) 各列各格的文字
+  public List<string[]> Grid(string id)
+  {
+    return Regex.Matches(Section("id=\"" + id + "\"", "</table>"), "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline)
+      .Select(row => Regex.Matches(row.Groups[1].Value, "<t[dh][^>]*>(.*?)</t[dh]>", RegexOptions.Singleline)
+        .Select(cell => WebUtility.HtmlDecode(Regex.Replace(cell.Groups[1].Value, "<[^>]+>", ""))).ToArray()).ToList();
+  }
 }
