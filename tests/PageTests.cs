@@ -131,4 +131,17 @@ public class PageTests : IClassFixture<Site>
     Browser hq = new Browser(site, "hq");
     Assert.Contains("onclick=\"OnPopUp(&#39;002&#39;);\"", hq.PostBack("ASPxPanel2$cbQRY", "", "ASPxPanel2$cbQRY", "002"));
   }
+
+  // 範例約會: 本月 5 日, 12 日至 13 日
+  [Fact]
+  public void CalendarMarksAppointmentDaysAndOpensScheduler()
+  {
+    Browser store = new Browser(site, "s001");
+    string calendar = store.Section("id=\"ASPxPanel6_ASPxCalendar1\"", "</form>");
+    MatchCollection marked = Regex.Matches(calendar, "<td title=\"這天有訊息發佈\"[^>]*style=\"color:Blue;[^\"]*font-weight:bold;\"><a href=\"javascript:__doPostBack\\('ASPxPanel6\\$ASPxCalendar1','(\\d+)'\\)\" style=\"color:Blue\">(\\d+)</a>");
+    Assert.Equal(new[] { "5", "12", "13" }, marked.Select(m => m.Groups[2].Value));
+    Assert.Equal(3, Regex.Matches(calendar, "color:Blue;").Count);
+    store.PostBack("ASPxPanel6$ASPxCalendar1", marked[1].Groups[1].Value);
+    Assert.Contains(string.Format("window.open('UTL_Scheduler.aspx?Sel=UTL_Scheduler.aspx&Date={0:yyyy-MM}-12&Id=s001');", DateTime.Now), store.Html);
+  }
 }
