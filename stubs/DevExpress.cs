@@ -316,8 +316,9 @@ namespace DevExpress.Web.ASPxGridView
             {
               HeaderFilterFillItems(this, args);
             }
-            Page.ClientScript.GetPostBackEventReference(this, string.Empty);
-            StringBuilder html = new StringBuilder(string.Format("{0}<select onchange=\"__doPostBack('{1}',this.value)\">", HttpUtility.HtmlEncode(column.Caption), UniqueID));
+            // 選擇即回傳其篩選條件
+            string postBack = Page.ClientScript.GetPostBackEventReference(this, string.Empty).Replace("''", "this.value");
+            StringBuilder html = new StringBuilder(string.Format("{0}<select onchange=\"{1}\">", HttpUtility.HtmlEncode(column.Caption), postBack));
             foreach (KeyValuePair<string, string> item in args.Values)
             {
               html.AppendFormat("<option value=\"{0}\"{1}>{2}</option>", HttpUtility.HtmlAttributeEncode(item.Value), item.Value == (string)ViewState["HeaderFilter"] ? " selected" : "", HttpUtility.HtmlEncode(item.Key));
