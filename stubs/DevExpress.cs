@@ -234,6 +234,7 @@ namespace DevExpress.Web.ASPxGridView
 
   public class ASPxGridViewSummaryDisplayTextEventArgs : EventArgs
   {
+    // 只有合計列 (TotalSummary)
     public bool IsTotalSummary { get { return true; } }
     public ASPxSummaryItem Item { get; set; }
     public string Text { get; set; }

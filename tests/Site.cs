@@ -43,7 +43,8 @@ public class Site : IDisposable
         {
           if (probe.GetAsync(Url + "SignIn.axd?id=hq").Result.IsSuccessStatusCode) break;
         }
-        catch (AggregateException) when (DateTime.Now < until && !server.HasExited) { }
+        catch (AggregateException) { }
+        Assert.True(DateTime.Now < until && !server.HasExited, "the site did not start");
       }
     }
   }
