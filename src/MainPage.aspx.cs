@@ -1154,6 +1154,7 @@ public partial class _Default : System.Web.UI.Page
       if (e.Date.ToString("yyyy-MM-dd").Equals(strList[i]))
       {
         e.IsWeekend = false;
+        break;
       }
       else
       {

@@ -153,6 +153,7 @@ namespace DevExpress.Web.ASPxEditors
       }
       if (init.IsWeekend)
       {
+        cell.CssClass = "dxeCalendarWeekend";
         cell.ApplyStyle(DayWeekendStyle);
       }
       if (DayCellPrepared != null)

@@ -141,6 +141,7 @@ public class PageTests : IClassFixture<Site>
     MatchCollection marked = Regex.Matches(calendar, "<td title=\"這天有訊息發佈\"[^>]*style=\"color:Blue;[^\"]*font-weight:bold;\"><a href=\"javascript:__doPostBack\\('ASPxPanel6\\$ASPxCalendar1','(\\d+)'\\)\" style=\"color:Blue\">(\\d+)</a>");
     Assert.Equal(new[] { "5", "12", "13" }, marked.Select(m => m.Groups[2].Value));
     Assert.Equal(3, Regex.Matches(calendar, "color:Blue;").Count);
+    Assert.DoesNotMatch("這天有訊息發佈\"[^>]*class=\"dxeCalendarWeekend\"", calendar);
     store.PostBack("ASPxPanel6$ASPxCalendar1", marked[1].Groups[1].Value);
     Assert.Contains(string.Format("window.open('UTL_Scheduler.aspx?Sel=UTL_Scheduler.aspx&Date={0:yyyy-MM}-12&Id=s001');", DateTime.Now), store.Html);
   }
