@@ -30,7 +30,7 @@ namespace mainlib
         {
           DbParameter p = factory.CreateParameter();
           p.ParameterName = parameters[i];
-          p.Value = parameters[i + 1];
+          p.Value = (object)parameters[i + 1] ?? DBNull.Value;
           cmd.Parameters.Add(p);
         }
         return scalar ? cmd.ExecuteScalar() : cmd.ExecuteNonQuery();
