@@ -18,18 +18,18 @@ using DevExpress.Data;
 public partial class _Default : System.Web.UI.Page
 {
   #region "常數與狀態"
-  private int COSNT_SUCCEED;
-  private short COSNT_USED;
+  private int CONST_SUCCEED;
+  private short CONST_USED;
   private bool NEW_TODAY;
-  private int COSNT_FAILURE = 1;
-  private string CONST_STOER_HQ = "總公司";
-  private string CONST_STOER = "門市";
+  private int CONST_FAILURE = 1;
+  private string CONST_STORE_HQ = "總公司";
+  private string CONST_STORE = "門市";
   private string CONST_TYPE_STORE_HQ = "1";
   private string CONST_TYPE_STORE = "2";
-  private string COSNT_L1 = "1";
-  private string COSNT_L2 = "2";
-  private string COSNT_L3 = "3";
-  private short COSNT_NOUSED = 1;
+  private string CONST_L1 = "1";
+  private string CONST_L2 = "2";
+  private string CONST_L3 = "3";
+  private short CONST_NOUSED = 1;
   #endregion
   #region +常用的search control
   //常用的search control
@@ -285,7 +285,7 @@ public partial class _Default : System.Web.UI.Page
   {
     mainlib.mainfunc funcs = new mainlib.mainfunc();
     bool wmsTodyOK = false;
-    if (STORE_TYPE.Equals(CONST_STOER_HQ))
+    if (STORE_TYPE.Equals(CONST_STORE_HQ))
     {
       SqlDataSource1.SelectCommand = "select m.UID,m.NO_STORE,d.NM_STORE,m.SUBJECT,m.DESCRIPTIONHTML,m.CREATE_ID,m.CREATE_DT,m.MESGLEVEL from dbo.HQ_postdoc m left join dbo.POS_storedat d on d.NO_STORE=m.NO_STORE where replace(convert(varchar, getdate(), 111), '/', '')>=BEG_DATE and replace(convert(varchar, getdate(), 111), '/', '')<=END_DATE order by m.MESGLEVEL,m.CREATE_DT desc";
     }
@@ -302,7 +302,7 @@ public partial class _Default : System.Web.UI.Page
     }
     DataView s = new DataView();
     SqlDataSource1.SelectParameters.Clear();
-    if (!STORE_TYPE.Equals(CONST_STOER_HQ) && STORE_NO.Length > 0)
+    if (!STORE_TYPE.Equals(CONST_STORE_HQ) && STORE_NO.Length > 0)
     {
       SqlDataSource1.SelectParameters.Add("NO_STORE", STORE_NO);
     }
@@ -391,7 +391,7 @@ public partial class _Default : System.Web.UI.Page
         headline.DateFormatString = "{0:yyyy/MM/dd}";
         headline.Date = calCreate_dt;
         headline.ContentText = calDESC.ToString();
-        if (STORE_TYPE.Equals(CONST_STOER_HQ))
+        if (STORE_TYPE.Equals(CONST_STORE_HQ))
         {
           headline.NavigateUrl = "javascript:BoardPopUpWin('UTL_Board.aspx?Sel=" + herfUID.ToString() + "&Sel2=HQ')";
         }
