@@ -200,7 +200,7 @@ public partial class _Default : System.Web.UI.Page
 
     string strStoreNO = funcs.GetUserNO_STORE(funcs.ISDBNULLT(Session["LoginUserId"]));
     string strUserType = funcs.GetUserTYPE_STORE(funcs.ISDBNULLT(Session["LoginUserId"]));
-    ASPxComboBox xlsBoard1 = (ASPxComboBox)FindControl<ASPxComboBox>("cbBoard1");
+    ASPxComboBox cbBoard1 = (ASPxComboBox)FindControl<ASPxComboBox>("cbBoard1");
     ASPxComboBox cbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
     ASPxTextBox1.Text = funcs.ISDBNULLT(Session["LoginUserId"]);
 
@@ -220,7 +220,7 @@ public partial class _Default : System.Web.UI.Page
       }
 	  #endregion
 
-      xlsBoard1.SelectedIndex = 1;
+      cbBoard1.SelectedIndex = 1;
       if(cbQRY!=null)
 	  {
 	  	cbQRY.SelectedIndex = 0;
@@ -251,7 +251,7 @@ public partial class _Default : System.Web.UI.Page
       }
     }
 	  #region "業務看板"
-    NEW_TODAY = this.rdBoard(xlsBoard1.Text, strStoreNO);
+    NEW_TODAY = this.rdBoard(cbBoard1.Text, strStoreNO);
     if (strUserType.Equals(CONST_TYPE_STORE_HQ))
     {
       cbQRY.Visible = true;
@@ -284,7 +284,7 @@ public partial class _Default : System.Web.UI.Page
   public bool rdBoard(string STORE_TYPE, string STORE_NO)
   {
     mainlib.mainfunc funcs = new mainlib.mainfunc();
-    bool wmsTodyOK = false;
+    bool newToday = false;
     if (STORE_TYPE.Equals(CONST_STORE_HQ))
     {
       SqlDataSource1.SelectCommand = "select m.UID,m.NO_STORE,d.NM_STORE,m.SUBJECT,m.DESCRIPTIONHTML,m.CREATE_ID,m.CREATE_DT,m.MESGLEVEL from dbo.HQ_postdoc m left join dbo.POS_storedat d on d.NO_STORE=m.NO_STORE where replace(convert(varchar, getdate(), 111), '/', '')>=BEG_DATE and replace(convert(varchar, getdate(), 111), '/', '')<=END_DATE order by m.MESGLEVEL,m.CREATE_DT desc";
@@ -308,9 +308,9 @@ public partial class _Default : System.Web.UI.Page
     }
     s = (DataView)SqlDataSource1.Select(DataSourceSelectArguments.Empty);
 
-    string herfUID = string.Empty;
-    string calStorenNO = string.Empty;
-    string calStorenNM = string.Empty;
+    string hrefUID = string.Empty;
+    string calStoreNO = string.Empty;
+    string calStoreNM = string.Empty;
     string calSUBJECT = string.Empty;
     string calDESC = string.Empty;
     string calCreate_id = string.Empty;
@@ -340,15 +340,15 @@ public partial class _Default : System.Web.UI.Page
         {
           if (col.ColumnName == "UID")
           {
-            herfUID = row[col].ToString();
+            hrefUID = row[col].ToString();
           }
           if (col.ColumnName == "NO_STORE")
           {
-            calStorenNO = row[col].ToString();
+            calStoreNO = row[col].ToString();
           }
           if (col.ColumnName == "NM_STORE")
           {
-            calStorenNM = row[col].ToString();
+            calStoreNM = row[col].ToString();
           }
           if (col.ColumnName == "SUBJECT")
           {
@@ -382,22 +382,22 @@ public partial class _Default : System.Web.UI.Page
         if (calCreate_dt.ToShortDateString() == DateTime.Now.ToShortDateString())
         {
 
-          wmsTodyOK = true;
+          newToday = true;
         }
 
         DevExpress.Web.ASPxHeadline.ASPxHeadline headline = new DevExpress.Web.ASPxHeadline.ASPxHeadline();
         headline.ID = string.Format("Headline{0}", x);
-        headline.HeaderText = string.Format("{0}-{1}", calStorenNM, calSUBJECT.ToString());
+        headline.HeaderText = string.Format("{0}-{1}", calStoreNM, calSUBJECT.ToString());
         headline.DateFormatString = "{0:yyyy/MM/dd}";
         headline.Date = calCreate_dt;
         headline.ContentText = calDESC.ToString();
         if (STORE_TYPE.Equals(CONST_STORE_HQ))
         {
-          headline.NavigateUrl = "javascript:BoardPopUpWin('UTL_Board.aspx?Sel=" + herfUID.ToString() + "&Sel2=HQ')";
+          headline.NavigateUrl = "javascript:BoardPopUpWin('UTL_Board.aspx?Sel=" + hrefUID.ToString() + "&Sel2=HQ')";
         }
         else
         {
-          headline.NavigateUrl = "javascript:BoardPopUpWin('UTL_Board.aspx?Sel=" + herfUID.ToString() + "&Sel2=ST')";
+          headline.NavigateUrl = "javascript:BoardPopUpWin('UTL_Board.aspx?Sel=" + hrefUID.ToString() + "&Sel2=ST')";
         }
         headline.TailImage.ToolTip = "內詳";
         headline.BorderBottom.BorderStyle = BorderStyle.Groove;
@@ -422,7 +422,7 @@ public partial class _Default : System.Web.UI.Page
       }
       #endregion
     }
-    return wmsTodyOK;
+    return newToday;
   }
  #endregion
   #region "rdQRY: OLAP Dashboard 元件設定與切換"
@@ -726,10 +726,10 @@ public partial class _Default : System.Web.UI.Page
     //JOIN----COMBOBOX
     if (strStoreNO.Length == 0)
     {
-      ASPxComboBox zzcbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
-      if (zzcbQRY != null)
+      ASPxComboBox cbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
+      if (cbQRY != null)
       {
-        strStoreNO = zzcbQRY.Text;
+        strStoreNO = cbQRY.Text;
       }
       if (strStoreNO.Length > 0)
       {
@@ -757,10 +757,10 @@ public partial class _Default : System.Web.UI.Page
       string strStoreNO = string.Empty;
       if (strUserType.Equals(CONST_TYPE_STORE_HQ))
       {
-        ASPxComboBox zzcbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
-        if (zzcbQRY != null)
+        ASPxComboBox cbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
+        if (cbQRY != null)
         {
-          strStoreNO = zzcbQRY.Text;
+          strStoreNO = cbQRY.Text;
         }
         if (strStoreNO.Length > 0)
         {
@@ -981,10 +981,10 @@ public partial class _Default : System.Web.UI.Page
       //JOIN----COMBOBOX
       if (strStoreNO.Length == 0)
       {
-        ASPxComboBox zzcbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
-        if (zzcbQRY != null)
+        ASPxComboBox cbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
+        if (cbQRY != null)
         {
-          strStoreNO = zzcbQRY.Text;
+          strStoreNO = cbQRY.Text;
         }
         if (strStoreNO.Length > 0)
         {
@@ -1065,13 +1065,13 @@ public partial class _Default : System.Web.UI.Page
     ASPxCalendar c = sender as ASPxCalendar;
     DateTime visibleDate = c.GetFirstVisibleDate(); DateTime firstDayOfVisibleDate = visibleDate;
 
-    DateTime lastSceduleOfVisibleDate = firstDayOfVisibleDate.AddMonths(1);
-    lastSceduleOfVisibleDate = lastSceduleOfVisibleDate.AddDays(0);
+    DateTime lastScheduleOfVisibleDate = firstDayOfVisibleDate.AddMonths(1);
+    lastScheduleOfVisibleDate = lastScheduleOfVisibleDate.AddDays(0);
 
     SqlDataSource2.SelectCommand = "select AppDate from (select convert(varchar(10),StartDate,20)'AppDate' from dbo.Appointments " +
-                                     String.Format("where StartDate>='{0}' and StartDate<='{1}' ", visibleDate.ToString("yyyy-MM-dd"), lastSceduleOfVisibleDate.ToString("yyyy-MM-dd")) +
+                                     String.Format("where StartDate>='{0}' and StartDate<='{1}' ", visibleDate.ToString("yyyy-MM-dd"), lastScheduleOfVisibleDate.ToString("yyyy-MM-dd")) +
                                     "union all select convert(varchar(10),EndDate,20)'AppDate' from dbo.Appointments " +
-                                  String.Format("where EndDate>='{0}' and EndDate<='{1}' ", visibleDate.ToString("yyyy-MM-dd"), lastSceduleOfVisibleDate.ToString("yyyy-MM-dd")) +
+                                  String.Format("where EndDate>='{0}' and EndDate<='{1}' ", visibleDate.ToString("yyyy-MM-dd"), lastScheduleOfVisibleDate.ToString("yyyy-MM-dd")) +
 				                  ")tt group by AppDate order by AppDate";
 
     SqlDataSource2.SelectParameters.Clear();
@@ -1113,13 +1113,13 @@ public partial class _Default : System.Web.UI.Page
     ASPxCalendar c = sender as ASPxCalendar;
     DateTime visibleDate = c.GetFirstVisibleDate(); DateTime firstDayOfVisibleDate = visibleDate;
 
-    DateTime lastSceduleOfVisibleDate = firstDayOfVisibleDate.AddMonths(1);
-    lastSceduleOfVisibleDate = lastSceduleOfVisibleDate.AddDays(0);
+    DateTime lastScheduleOfVisibleDate = firstDayOfVisibleDate.AddMonths(1);
+    lastScheduleOfVisibleDate = lastScheduleOfVisibleDate.AddDays(0);
 
     SqlDataSource2.SelectCommand = "select AppDate from (select convert(varchar(10),StartDate,20)'AppDate' from dbo.Appointments " +
-                                     String.Format("where StartDate>='{0}' and StartDate<='{1}' ", visibleDate.ToString("yyyy-MM-dd"), lastSceduleOfVisibleDate.ToString("yyyy-MM-dd")) +
+                                     String.Format("where StartDate>='{0}' and StartDate<='{1}' ", visibleDate.ToString("yyyy-MM-dd"), lastScheduleOfVisibleDate.ToString("yyyy-MM-dd")) +
                                     "union all select convert(varchar(10),EndDate,20)'AppDate' from dbo.Appointments " +
-                                  String.Format("where EndDate>='{0}' and EndDate<='{1}' ", visibleDate.ToString("yyyy-MM-dd"), lastSceduleOfVisibleDate.ToString("yyyy-MM-dd")) +
+                                  String.Format("where EndDate>='{0}' and EndDate<='{1}' ", visibleDate.ToString("yyyy-MM-dd"), lastScheduleOfVisibleDate.ToString("yyyy-MM-dd")) +
 				                  ")tt group by AppDate order by AppDate";
 
     SqlDataSource2.SelectParameters.Clear();
@@ -1167,12 +1167,12 @@ public partial class _Default : System.Web.UI.Page
   protected void ASPxHyperLink1_Load(object sender, System.EventArgs e)
   {
     DevExpress.Web.ASPxEditors.ASPxHyperLink hl = sender as DevExpress.Web.ASPxEditors.ASPxHyperLink;
-    ASPxComboBox zzcbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
-    string zzComboBoxComsSelectedItem = zzcbQRY.SelectedItem.Text;
-    string[] splits = zzComboBoxComsSelectedItem.Split(new char[] { ';' });
-    zzComboBoxComsSelectedItem = splits[0].Trim();
+    ASPxComboBox cbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
+    string comboBoxComsSelectedItem = cbQRY.SelectedItem.Text;
+    string[] splits = comboBoxComsSelectedItem.Split(new char[] { ';' });
+    comboBoxComsSelectedItem = splits[0].Trim();
 
-    hl.Attributes.Add("onclick", "OnPopUp('" + zzComboBoxComsSelectedItem + "');");
+    hl.Attributes.Add("onclick", "OnPopUp('" + comboBoxComsSelectedItem + "');");
   }
 	#endregion
 }
