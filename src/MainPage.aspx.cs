@@ -200,8 +200,8 @@ public partial class _Default : System.Web.UI.Page
 
     string strStoreNO = funcs.GetUserNO_STORE(funcs.ISDBNULLT(Session["LoginUserId"]));
     string strUserType = funcs.GetUserTYPE_STORE(funcs.ISDBNULLT(Session["LoginUserId"]));
-    ASPxComboBox cbBoard1 = (ASPxComboBox)FindControl<ASPxComboBox>("cbBoard1");
-    ASPxComboBox cbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
+    ASPxComboBox cbBoard1 = FindControl<ASPxComboBox>("cbBoard1");
+    ASPxComboBox cbQRY = FindControl<ASPxComboBox>("cbQRY");
     ASPxTextBox1.Text = funcs.ISDBNULLT(Session["LoginUserId"]);
 
     if (!Page.IsPostBack)
@@ -215,7 +215,7 @@ public partial class _Default : System.Web.UI.Page
         }
         else
         {
-          showAlert(string.Format("您無此作業權限({0})。", Request.QueryString["Sel"].ToString())); 
+          showAlert(string.Format("您無此作業權限({0})。", Request.QueryString["Sel"])); 
         }
       }
 	  #endregion
@@ -387,17 +387,17 @@ public partial class _Default : System.Web.UI.Page
 
         DevExpress.Web.ASPxHeadline.ASPxHeadline headline = new DevExpress.Web.ASPxHeadline.ASPxHeadline();
         headline.ID = string.Format("Headline{0}", x);
-        headline.HeaderText = string.Format("{0}-{1}", calStoreNM, calSUBJECT.ToString());
+        headline.HeaderText = string.Format("{0}-{1}", calStoreNM, calSUBJECT);
         headline.DateFormatString = "{0:yyyy/MM/dd}";
         headline.Date = calCreate_dt;
-        headline.ContentText = calDESC.ToString();
+        headline.ContentText = calDESC;
         if (STORE_TYPE.Equals(CONST_STORE_HQ))
         {
-          headline.NavigateUrl = "javascript:BoardPopUpWin('UTL_Board.aspx?Sel=" + hrefUID.ToString() + "&Sel2=HQ')";
+          headline.NavigateUrl = "javascript:BoardPopUpWin('UTL_Board.aspx?Sel=" + hrefUID + "&Sel2=HQ')";
         }
         else
         {
-          headline.NavigateUrl = "javascript:BoardPopUpWin('UTL_Board.aspx?Sel=" + hrefUID.ToString() + "&Sel2=ST')";
+          headline.NavigateUrl = "javascript:BoardPopUpWin('UTL_Board.aspx?Sel=" + hrefUID + "&Sel2=ST')";
         }
         headline.TailImage.ToolTip = "內詳";
         headline.BorderBottom.BorderStyle = BorderStyle.Groove;
@@ -429,7 +429,7 @@ public partial class _Default : System.Web.UI.Page
   public void rdQRY(string STORE_NO)
   {
     mainlib.mainfunc funcs = new mainlib.mainfunc();
-    ASPxLabel labTTime = (ASPxLabel)FindControl<ASPxLabel>("ASPxLabel6");
+    ASPxLabel labTTime = FindControl<ASPxLabel>("ASPxLabel6");
     labTTime.Text = string.Format("製表日期時間　{0}", DateTime.Now.ToString("g"));
 
     //QRY2請求「業績來客數--圖形與表格」且僅能有單選。
@@ -653,7 +653,7 @@ public partial class _Default : System.Web.UI.Page
   protected void cbQRY_SelectedIndexChanged(object sender, EventArgs e)
   {
     mainlib.mainfunc funcs = new mainlib.mainfunc();
-    ASPxLabel labTTime = (ASPxLabel)FindControl<ASPxLabel>("ASPxLabel6");
+    ASPxLabel labTTime = FindControl<ASPxLabel>("ASPxLabel6");
     labTTime.Text = string.Format("製表日期時間　{0}", DateTime.Now.ToString("g"));
 
     DevExpress.Web.ASPxEditors.ASPxComboBox list = sender as DevExpress.Web.ASPxEditors.ASPxComboBox;
@@ -719,14 +719,14 @@ public partial class _Default : System.Web.UI.Page
   protected void btnQRY_Click(object sender, System.EventArgs e)
   {
     mainlib.mainfunc funcs = new mainlib.mainfunc();
-    ASPxLabel labTTime = (ASPxLabel)FindControl<ASPxLabel>("ASPxLabel6");
+    ASPxLabel labTTime = FindControl<ASPxLabel>("ASPxLabel6");
     labTTime.Text = string.Format("製表日期時間　{0}", DateTime.Now.ToString("g"));
 
     string strStoreNO = funcs.GetUserNO_STORE(funcs.ISDBNULLT(Session["LoginUserId"]));
     //JOIN----COMBOBOX
     if (strStoreNO.Length == 0)
     {
-      ASPxComboBox cbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
+      ASPxComboBox cbQRY = FindControl<ASPxComboBox>("cbQRY");
       if (cbQRY != null)
       {
         strStoreNO = cbQRY.Text;
@@ -757,7 +757,7 @@ public partial class _Default : System.Web.UI.Page
       string strStoreNO = string.Empty;
       if (strUserType.Equals(CONST_TYPE_STORE_HQ))
       {
-        ASPxComboBox cbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
+        ASPxComboBox cbQRY = FindControl<ASPxComboBox>("cbQRY");
         if (cbQRY != null)
         {
           strStoreNO = cbQRY.Text;
@@ -823,7 +823,7 @@ public partial class _Default : System.Web.UI.Page
     if (e.RowType != GridViewRowType.Data) return;
     
     int iCurrentRow = 0;
-    int iCurrentHour = Convert.ToInt32(DateTime.Now.Hour.ToString());
+    int iCurrentHour = DateTime.Now.Hour;
     if (iCurrentHour <= 10 && iCurrentHour >= 0)
     {
       if (e.GetValue("pay").Equals("00-10"))
@@ -981,7 +981,7 @@ public partial class _Default : System.Web.UI.Page
       //JOIN----COMBOBOX
       if (strStoreNO.Length == 0)
       {
-        ASPxComboBox cbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
+        ASPxComboBox cbQRY = FindControl<ASPxComboBox>("cbQRY");
         if (cbQRY != null)
         {
           strStoreNO = cbQRY.Text;
@@ -1167,7 +1167,7 @@ public partial class _Default : System.Web.UI.Page
   protected void ASPxHyperLink1_Load(object sender, System.EventArgs e)
   {
     DevExpress.Web.ASPxEditors.ASPxHyperLink hl = sender as DevExpress.Web.ASPxEditors.ASPxHyperLink;
-    ASPxComboBox cbQRY = (ASPxComboBox)FindControl<ASPxComboBox>("cbQRY");
+    ASPxComboBox cbQRY = FindControl<ASPxComboBox>("cbQRY");
     string comboBoxComsSelectedItem = cbQRY.SelectedItem.Text;
     string[] splits = comboBoxComsSelectedItem.Split(new char[] { ';' });
     comboBoxComsSelectedItem = splits[0].Trim();
