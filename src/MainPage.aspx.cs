@@ -230,10 +230,9 @@ public partial class _Default : System.Web.UI.Page
       {
         #region "超級看板選擇特定的門市"
         string strSelSTORE = string.Empty;
-        DataView q = new DataView();
         SqlDataSource1.SelectCommand = "select top 1 NO_STORE from dbo.POS_storedat order by NO_STORE"; 
         SqlDataSource1.SelectParameters.Clear();
-        q = (DataView)SqlDataSource1.Select(DataSourceSelectArguments.Empty);
+        DataView q = (DataView)SqlDataSource1.Select(DataSourceSelectArguments.Empty);
         if (q.Count > 0)
         {
           DataTable firstDataTable=q.ToTable();
@@ -300,13 +299,12 @@ public partial class _Default : System.Web.UI.Page
         SqlDataSource1.SelectCommand = "select m.UID,m.NO_STORE,d.NM_STORE,m.SUBJECT,m.DESCRIPTIONHTML,m.CREATE_ID,m.CREATE_DT,m.MESGLEVEL from dbo.POS_postdoc m left join dbo.POS_storedat d on d.NO_STORE=m.NO_STORE where replace(convert(varchar, getdate(), 111), '/', '')>=BEG_DATE and replace(convert(varchar, getdate(), 111), '/', '')<=END_DATE order by m.MESGLEVEL,m.CREATE_DT desc";
       }
     }
-    DataView s = new DataView();
     SqlDataSource1.SelectParameters.Clear();
     if (!STORE_TYPE.Equals(CONST_STORE_HQ) && STORE_NO.Length > 0)
     {
       SqlDataSource1.SelectParameters.Add("NO_STORE", STORE_NO);
     }
-    s = (DataView)SqlDataSource1.Select(DataSourceSelectArguments.Empty);
+    DataView s = (DataView)SqlDataSource1.Select(DataSourceSelectArguments.Empty);
 
     string hrefUID = string.Empty;
     string calStoreNO = string.Empty;
@@ -428,7 +426,6 @@ public partial class _Default : System.Web.UI.Page
   #region "rdQRY: OLAP Dashboard 元件設定與切換"
   public void rdQRY(string STORE_NO)
   {
-    mainlib.mainfunc funcs = new mainlib.mainfunc();
     ASPxLabel labTTime = FindControl<ASPxLabel>("ASPxLabel6");
     labTTime.Text = string.Format("製表日期時間　{0}", DateTime.Now.ToString("g"));
 
@@ -474,13 +471,12 @@ public partial class _Default : System.Web.UI.Page
       SqlDataSource1.SelectCommand = "select m.MsgId, m.RP_UID, m.RP_STATUS, m.NO_STORE, d.NM_STORE, m.RP_CONTENT, m.RP_DESC, m.RP_FACTORY, m.RP_EXPIRY, m.RP_TYPE, d2.CLASS_NAME, m.FILES, m.CREATE_ID, m.CREATE_DT from dbo.HQ_Repair m left join dbo.POS_storedat d on d.NO_STORE=m.NO_STORE left join dbo.SYS_repairptype d2 on m.RP_TYPE=d2.CLASS_NO "+"where m.RP_STATUS<>'已結案' and m.NO_STORE=@NO_STORE order by m.CREATE_DT desc";
     }
 
-    DataView s = new DataView();
     SqlDataSource1.SelectParameters.Clear();
     if (!STORE_TYPE.Equals(CONST_TYPE_STORE_HQ))
     {
       SqlDataSource1.SelectParameters.Add(new System.Web.UI.WebControls.Parameter("NO_STORE", TypeCode.String, STORE_NO) { ConvertEmptyStringToNull = false });
     }
-    s = (DataView)SqlDataSource1.Select(DataSourceSelectArguments.Empty);
+    DataView s = (DataView)SqlDataSource1.Select(DataSourceSelectArguments.Empty);
 
     string calMsgId = string.Empty;
     string calRP_UID = string.Empty;
@@ -652,7 +648,6 @@ public partial class _Default : System.Web.UI.Page
   #region "GridView: OLAP Dashboard(條件查詢) 20130710"
   protected void cbQRY_SelectedIndexChanged(object sender, EventArgs e)
   {
-    mainlib.mainfunc funcs = new mainlib.mainfunc();
     ASPxLabel labTTime = FindControl<ASPxLabel>("ASPxLabel6");
     labTTime.Text = string.Format("製表日期時間　{0}", DateTime.Now.ToString("g"));
 
@@ -779,12 +774,11 @@ public partial class _Default : System.Web.UI.Page
       e.Values.Clear();
       e.AddShowAll();
 
-      DataView q = new DataView();
       sdsPayQRY3.SelectCommand = "select barcode'plu_id',FA2'plu_name' from dbo.salerec where sys_date=@SYS_DATE and comcode=@COMCODE and len(RTRIM(barcode))>0 group by barcode,FA2 order by barcode";
       sdsPayQRY3.SelectParameters.Clear();
       sdsPayQRY3.SelectParameters.Add("SYS_DATE", DateTime.Now.ToString("yyyy-MM-dd"));
       sdsPayQRY3.SelectParameters.Add(new System.Web.UI.WebControls.Parameter("COMCODE", TypeCode.String, strStoreNO) { ConvertEmptyStringToNull = false });
-      q = (DataView)sdsPayQRY3.Select(DataSourceSelectArguments.Empty);
+      DataView q = (DataView)sdsPayQRY3.Select(DataSourceSelectArguments.Empty);
       if (q.Count > 0)
       {
         DataTable firstDataTable = q.ToTable();
@@ -1001,11 +995,10 @@ public partial class _Default : System.Web.UI.Page
       int intactCount = 0;
       int average = 0;
 
-      DataView q = new DataView();
       SqlDataSource1.SelectCommand = "exec dbo.POS_營業速報時段表 @COMNO";
       SqlDataSource1.SelectParameters.Clear();
       SqlDataSource1.SelectParameters.Add("COMNO", strStoreNO);
-      q = (DataView)SqlDataSource1.Select(DataSourceSelectArguments.Empty);
+      DataView q = (DataView)SqlDataSource1.Select(DataSourceSelectArguments.Empty);
       if (q.Count > 0)
       {
         DataTable firstDataTable = new DataTable();
@@ -1063,9 +1056,9 @@ public partial class _Default : System.Web.UI.Page
   protected void ASPxCalendar1_DayCellPrepared(object sender, CalendarDayCellPreparedEventArgs e)
   {
     ASPxCalendar c = sender as ASPxCalendar;
-    DateTime visibleDate = c.GetFirstVisibleDate(); DateTime firstDayOfVisibleDate = visibleDate;
+    DateTime visibleDate = c.GetFirstVisibleDate();
 
-    DateTime lastScheduleOfVisibleDate = firstDayOfVisibleDate.AddMonths(1);
+    DateTime lastScheduleOfVisibleDate = visibleDate.AddMonths(1);
     lastScheduleOfVisibleDate = lastScheduleOfVisibleDate.AddDays(0);
 
     SqlDataSource2.SelectCommand = "select AppDate from (select convert(varchar(10),StartDate,20)'AppDate' from dbo.Appointments " +
@@ -1075,8 +1068,7 @@ public partial class _Default : System.Web.UI.Page
 				                  ")tt group by AppDate order by AppDate";
 
     SqlDataSource2.SelectParameters.Clear();
-    DataView q = new DataView();
-    q = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
+    DataView q = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
     List<string> strList = new List<string>();
     if (q.Count > 0)
     {
@@ -1111,9 +1103,9 @@ public partial class _Default : System.Web.UI.Page
   protected void ASPxCalendar1_DayCellInitialize(object sender, CalendarDayCellInitializeEventArgs e)
   {
     ASPxCalendar c = sender as ASPxCalendar;
-    DateTime visibleDate = c.GetFirstVisibleDate(); DateTime firstDayOfVisibleDate = visibleDate;
+    DateTime visibleDate = c.GetFirstVisibleDate();
 
-    DateTime lastScheduleOfVisibleDate = firstDayOfVisibleDate.AddMonths(1);
+    DateTime lastScheduleOfVisibleDate = visibleDate.AddMonths(1);
     lastScheduleOfVisibleDate = lastScheduleOfVisibleDate.AddDays(0);
 
     SqlDataSource2.SelectCommand = "select AppDate from (select convert(varchar(10),StartDate,20)'AppDate' from dbo.Appointments " +
@@ -1123,8 +1115,7 @@ public partial class _Default : System.Web.UI.Page
 				                  ")tt group by AppDate order by AppDate";
 
     SqlDataSource2.SelectParameters.Clear();
-    DataView q = new DataView();
-    q = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
+    DataView q = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
     List<string> strList = new List<string>();
     if (q.Count > 0)
     {
@@ -1147,7 +1138,6 @@ public partial class _Default : System.Web.UI.Page
       #endregion
     }
 
-    string strCurrentText = string.Empty;
     for (int i = 0; i < strList.Count; i++)
     {
 
